@@ -96,7 +96,7 @@ internal sealed class MainForm : Form
         UpdateLinkSummary();
 
         AddLabel(panel, "Fällig nach:", 1);
-        _days.Minimum = 1; _days.Maximum = 60; _days.Value = Math.Clamp(_settings.DueDays, 1, 60); _days.Width = 90;
+        _days.Minimum = 1; _days.Maximum = 60; _days.Value = Math.Max(1, Math.Min(60, _settings.DueDays)); _days.Width = 90;
         var dueLayout = new TableLayoutPanel
         {
             Dock = DockStyle.Fill,
