@@ -21,9 +21,10 @@ internal static class DueProgress
 
     public static string ReminderLine(Settings settings)
     {
-        var remaining = GetRemainingDays(settings);
         if (!settings.LastStarted.HasValue)
             return "Sofort fällig";
+
+        var remaining = GetRemainingDays(settings);
         if (remaining > 0)
             return "Noch " + Days(remaining);
         return remaining == 0 ? "Heute fällig" : Days(-remaining, "Tage") + " überfällig";
