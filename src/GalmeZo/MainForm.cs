@@ -21,7 +21,7 @@ internal sealed class MainForm : Form
     {
         _settings = Settings.Load();
 
-        Text = "PC-Zenvaro Benutzerpflichten-Wächter  v1.0.24";
+        Text = "PC-Zenvaro Benutzerpflichten-Wächter  " + BuildInfo.Version;
         Width = 1100;
         Height = 800;
         StartPosition = FormStartPosition.CenterScreen;
@@ -52,7 +52,7 @@ internal sealed class MainForm : Form
 
         var versionBar = new Label
         {
-            Text = "v1.0.24 · Build: 29.05.2026 15:32:45",
+            Text = BuildInfo.Version + " · Build: " + BuildInfo.BuildDateTime,
             AutoSize = false,
             Dock = DockStyle.Fill,
             Height = 28,
