@@ -105,7 +105,6 @@ internal static class LargeMessage
         buttonPanel.Controls.Add(ok);
         ok.Left = buttonPanel.Width - ok.Width;
         ok.Top = 9;
-        ok.Anchor = AnchorStyles.Top | AnchorStyles.Right;
         layout.Controls.Add(buttonPanel, 0, 1);
         form.AcceptButton = ok;
         form.Shown += (_, _) =>

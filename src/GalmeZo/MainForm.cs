@@ -230,7 +230,7 @@ internal sealed class MainForm : Form
     {
         var last = _settings.LastStarted is null ? "noch nie über dieses Tool gestartet" : _settings.LastStarted.Value.ToString("dd.MM.yyyy HH:mm");
         var link = File.Exists(_settings.TargetLinkPath) ? "OK: Link gefunden" : "ACHTUNG: Link nicht gefunden";
-        var (taskExists, taskLooksOk, taskInfo) = SchedulerTasks.GetTaskCheck(_settings);
+        var (taskExists, taskLooksOk, _) = SchedulerTasks.GetTaskCheck(_settings);
         var task = taskExists && taskLooksOk
             ? "OK: Hintergrund-Aufgabe ist vorhanden"
             : "ACHTUNG: Hintergrund-Aufgabe fehlt oder ist unvollständig";
